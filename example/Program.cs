@@ -36,7 +36,7 @@ public static class Program
             case "gui": Engine.guiClick = new Vector2(float.Parse(word[1]), float.Parse(word[2])); break;
             case "wait": Engine.Step((int)Math.Round(float.Parse(word[1]) / Time.deltaTime)); return "";
             case "room": MasterServer.hosts.Add(new HostData { gameName = word[1], connectedPlayers = int.Parse(word[2]) }); return "";
-            case "peer": Peer(word[1], int.Parse(word[2])); return "";
+            case "peer": Peer(word[1], int.Parse(word[2])); break;
             case "screen": return Screen();
             default: return "unknown command: " + word[0] + "\n";
         }

@@ -93,7 +93,8 @@ public class RoomTests : Session
         Assert.Equal(0, Master.GetPlayerDataByNetworkPlayer(Network.player).slot);
         Assert.False(Master.readyForMatch);
         Arrive("TakeSlot", 3, new NetworkPlayer(2));
-        Assert.True(Type("wait 0.1") == "" && Master.readyForMatch);
+        Type("wait 0.1");
+        Assert.True(Master.readyForMatch);
     }
 
     [Fact]
