@@ -67,8 +67,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string loadedLevelName { get { return Engine.level; } }
-
         /// <summary>The level is laid out at the end of this frame.</summary>
         public static void LoadLevel(string name) { Engine.nextLevel = name; }
     }
