@@ -85,7 +85,7 @@ public static class Program
         foreach (string drawn in Engine.drawn) screen.Append("gui " + drawn + "\n");
         screen.Append("cursor " + (UnityEngine.Screen.showCursor ? "shown" : "hidden") + (UnityEngine.Screen.lockCursor ? ", locked\n" : "\n"));
         UnityMasterServer master = UnityMasterServer.Instance;
-        foreach (PlayerData player in master.joinedroom ? master.players : new System.Collections.Generic.List<PlayerData>())
+        foreach (PlayerData player in master.players)
         {
             screen.Append("player " + player.name + " (" + player.networkPlayer + ") slot " + player.slot);
             if (player.model)
