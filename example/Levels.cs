@@ -170,13 +170,14 @@ public static class Levels
         Materials(Child(body, "ShieldMirror"), "Shield");
         GameObject stoneEffect = Child(body, "StoneEffect");
         Materials(stoneEffect, "StoneEffect");
-        stoneEffect.AddComponent<StoneEffect>();
+        var stone = new Texture2D(256, 256) { name = "Stone" };
+        stoneEffect.AddComponent<StoneEffect>().stoneTexture = stone;
         root.AddComponent<NetworkView>();
         SoldierController controller = root.AddComponent<SoldierController>();
         controller.slot = slot;
         controller.ghostPrefab = ghost;
         controller.invisibleShadowCaster = new Material("InvisibleShadowCaster");
-        controller.stoneTexture = new Texture2D(256, 256) { name = "Stone" };
+        controller.stoneTexture = stone;
         controller.footStepSounds = new[] { new AudioClip("Footstep1"), new AudioClip("Footstep2") };
         controller.stoneEffectSound = new AudioClip("StoneEffect");
         controller.arrowDeathSound = new AudioClip("ArrowDeath");

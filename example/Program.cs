@@ -25,7 +25,7 @@ public static class Program
         switch (word.Length == 0 ? "" : word[0])
         {
             case "": return "";
-            case "look": Look(word.Length > 1 ? word[1] : null); break;
+            case "look": if (!Look(word.Length > 1 ? word[1] : null)) return "nothing shown is named " + word[1] + "\n"; break;
             case "click": Engine.mouseDown = true; break;
             case "enter": Engine.keys.Add(KeyCode.Return); break;
             case "key":
@@ -44,18 +44,21 @@ public static class Program
         return "";
     }
 
-    /// <summary>Turns the headset so that the gaze meets that object; without one, away from everything.</summary>
-    static void Look(string name)
+    /// <summary>Turns the headset so that the gaze meets that object; without one, away from everything. False when no such object is shown.</summary>
+    static bool Look(string name)
     {
         Transform head = Camera.main.transform;
         if (name == null)
         {
             head.rotation = Quaternion.Euler(0, 180, 0);
-            return;
+            return true;
         }
-        Vector3 d = GameObject.Find(name).transform.position - head.position;
+        GameObject target = GameObject.Find(name);
+        if (target == null) return false;
+        Vector3 d = target.transform.position - head.position;
         double pitch = -Math.Atan2(d.y, Math.Sqrt(d.x * d.x + d.z * d.z)), yaw = Math.Atan2(d.x, d.z);
         head.rotation = Quaternion.Euler((float)(pitch * 180 / Math.PI), (float)(yaw * 180 / Math.PI), 0);
+        return true;
     }
 
     /// <summary>Another player joins this room and takes a slot, as their buffered RPCs would arrive.</summary>

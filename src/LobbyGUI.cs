@@ -148,9 +148,7 @@ public class LobbyGUI : MonoBehaviour
 					{
 						_roomListUpdated = false;
 						UnityMasterServer.Instance.UpdateRoomList();
-						// Relies on the refresh button's Button component being a TextButton. If
-						// it is not, the cast yields null.
-						TextButton refreshButtonText = _currentButtonScript as TextButton;
+						TextButton refreshButtonText = (TextButton)refreshRoomsButton.GetComponent(typeof(TextButton));
 						refreshButtonText.SetText("Searching...");
 					}
 					break;
@@ -161,7 +159,7 @@ public class LobbyGUI : MonoBehaviour
 
 						// Scrolling down is possible only while rooms remain below the last
 						// visible button. With 6 rooms, the offset can go at most to 2.
-						if(_roomListOffset + 4 < UnityMasterServer.Instance.roomList.Length)
+						if(UnityMasterServer.Instance.roomList != null && _roomListOffset + 4 < UnityMasterServer.Instance.roomList.Length)
 						{
 							_currentButtonScript.Highlight();
 						}
@@ -169,7 +167,7 @@ public class LobbyGUI : MonoBehaviour
 					
 					if((!UnityMasterServer.Instance.debug && Input.GetMouseButtonDown(0)) ||  Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.Return))
 					{
-						if(_roomListOffset + 4 < UnityMasterServer.Instance.roomList.Length)
+						if(UnityMasterServer.Instance.roomList != null && _roomListOffset + 4 < UnityMasterServer.Instance.roomList.Length)
 						{
 							_roomListOffset++;
 							ShowRooms();	
@@ -207,7 +205,7 @@ public class LobbyGUI : MonoBehaviour
 					// Full rooms neither highlight nor connect. Because this button is only shown
 					// when roomList has an entry at this position, the index is expected to be in
 					// range.
-					if(UnityMasterServer.Instance.roomList[_roomListOffset].connectedPlayers < UnityMasterServer.Instance.maxPlayers)
+					if(UnityMasterServer.Instance.roomList != null && UnityMasterServer.Instance.roomList[_roomListOffset].connectedPlayers < UnityMasterServer.Instance.maxPlayers)
 					{
 						if(_currentButtonScript == null)
 						{
@@ -222,7 +220,7 @@ public class LobbyGUI : MonoBehaviour
 					}
 					break;
 				case "RoomButton2":
-					if(UnityMasterServer.Instance.roomList[_roomListOffset+1].connectedPlayers < UnityMasterServer.Instance.maxPlayers)
+					if(UnityMasterServer.Instance.roomList != null && UnityMasterServer.Instance.roomList[_roomListOffset+1].connectedPlayers < UnityMasterServer.Instance.maxPlayers)
 					{
 						if(_currentButtonScript == null)
 						{
@@ -237,7 +235,7 @@ public class LobbyGUI : MonoBehaviour
 					}
 					break;
 				case "RoomButton3":
-					if(UnityMasterServer.Instance.roomList[_roomListOffset+2].connectedPlayers < UnityMasterServer.Instance.maxPlayers)
+					if(UnityMasterServer.Instance.roomList != null && UnityMasterServer.Instance.roomList[_roomListOffset+2].connectedPlayers < UnityMasterServer.Instance.maxPlayers)
 					{
 						if(_currentButtonScript == null)
 						{
@@ -252,7 +250,7 @@ public class LobbyGUI : MonoBehaviour
 					}
 					break;
 				case "RoomButton4":
-					if(UnityMasterServer.Instance.roomList[_roomListOffset+3].connectedPlayers < UnityMasterServer.Instance.maxPlayers)
+					if(UnityMasterServer.Instance.roomList != null && UnityMasterServer.Instance.roomList[_roomListOffset+3].connectedPlayers < UnityMasterServer.Instance.maxPlayers)
 					{
 						if(_currentButtonScript == null)
 						{

@@ -174,14 +174,14 @@ public class SoldierController : PlayerController
                         // Angle between facing and target
                         float dot = Vector3.Angle(toTarget, transform.forward);
 
-                        if (distance <= attackRange && dot <= attackAngle)
+                        if (distance <= attackRange && dot <= attackAngle / 2)
                         {
                             // Hit!
                             GameController.Instance.networkView.RPC("HandleSwordHit", RPCMode.AllBuffered, new System.Object[] { slot });
                         }
                     }
                 }
-                else if ((Input.GetKey(KeyCode.W) || Input.GetKey(KeyCode.UpArrow)) && _animation.IsPlaying(STATE_ATTACKING) == false)
+                else if ((Input.GetKey(KeyCode.W) || Input.GetKey(KeyCode.UpArrow)) && (_isTurnedToStone ? _ghostAnimation : _animation).IsPlaying(STATE_ATTACKING) == false)
                 {
                     if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
                     {
@@ -220,7 +220,7 @@ public class SoldierController : PlayerController
                         }
                     }
                 }
-                else if ((Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.DownArrow)) && _animation.IsPlaying(STATE_ATTACKING) == false)
+                else if ((Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.DownArrow)) && (_isTurnedToStone ? _ghostAnimation : _animation).IsPlaying(STATE_ATTACKING) == false)
                 {
                     if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
                     {
@@ -257,7 +257,7 @@ public class SoldierController : PlayerController
                         }
                     }
                 }
-                else if ((Input.GetKey(KeyCode.A) || Input.GetKey(KeyCode.LeftArrow)) && _animation.IsPlaying(STATE_ATTACKING) == false)
+                else if ((Input.GetKey(KeyCode.A) || Input.GetKey(KeyCode.LeftArrow)) && (_isTurnedToStone ? _ghostAnimation : _animation).IsPlaying(STATE_ATTACKING) == false)
                 {
                     if (_currentState != STATE_STRAFING_LEFT && _currentState != STATE_DEAD)
                     {
@@ -275,7 +275,7 @@ public class SoldierController : PlayerController
                         GameController.Instance.networkView.RPC("HandleAnimation", RPCMode.OthersBuffered, new System.Object[] { slot, STATE_STRAFING_LEFT });
                     }
                 }
-                else if ((Input.GetKey(KeyCode.D) || Input.GetKey(KeyCode.RightArrow)) && _animation.IsPlaying(STATE_ATTACKING) == false)
+                else if ((Input.GetKey(KeyCode.D) || Input.GetKey(KeyCode.RightArrow)) && (_isTurnedToStone ? _ghostAnimation : _animation).IsPlaying(STATE_ATTACKING) == false)
                 {
                     if (_currentState != STATE_STRAFING_RIGHT && _currentState != STATE_DEAD)
                     {
@@ -292,7 +292,7 @@ public class SoldierController : PlayerController
                         GameController.Instance.networkView.RPC("HandleAnimation", RPCMode.OthersBuffered, new System.Object[] { slot, STATE_STRAFING_RIGHT });
                     }
                 }
-                else if (UnityMasterServer.Instance.GetPlayerDataByNetworkPlayer(Network.player).isDead == false && _currentState != STATE_IDLE && _currentState != STATE_DEAD && _animation.IsPlaying(STATE_ATTACKING) == false)
+                else if (UnityMasterServer.Instance.GetPlayerDataByNetworkPlayer(Network.player).isDead == false && _currentState != STATE_IDLE && _currentState != STATE_DEAD && (_isTurnedToStone ? _ghostAnimation : _animation).IsPlaying(STATE_ATTACKING) == false)
                 {
                     _currentState = STATE_IDLE;
                     
@@ -322,7 +322,7 @@ public class SoldierController : PlayerController
             {
                 // In follow mode the body turns toward the view only while moving more than 0.01
                 // units per frame, so looking around while standing still does not spin it.
-                if (Vector3.Distance(transform.position, _lastPosition) > 0.01)
+                if (Vector3.Distance(_controller.transform.position, _lastPosition) > 0.01)
                 {
                     transform.rotation = Quaternion.Slerp(transform.rotation, _forwardDirection.rotation, Time.deltaTime * _bodyRotationSpeed);
                 }

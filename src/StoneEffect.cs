@@ -34,6 +34,7 @@ public class StoneEffect : MonoBehaviour
         // The current material color is captured so the fade starts from whatever color the object
         // has.
         _startColor = this.renderer.material.color;
+        this.renderer.material.mainTexture = stoneTexture;
         _isStarted = true;
         _time = 0;
     }

@@ -43,6 +43,15 @@ public class GameTests : Session
     }
 
     [Fact]
+    public void InTheFollowSchemeTheBodyTurnsTowardTheViewOnlyWhileWalking()
+    {
+        Type("mouse 30", "wait 1");
+        Assert.Equal(180, Soldier(1).transform.rotation.eulerAngles.y, 2);
+        Type("key W 20");
+        Assert.InRange(Soldier(1).transform.rotation.eulerAngles.y, 200, 225);
+    }
+
+    [Fact]
     public void EachMoveIsPlayedAndSentOnce()
     {
         Type("key W 3", "key W+LeftShift 3", "key S", "key S+RightShift", "key A", "key D", "wait 0.1");
@@ -121,11 +130,12 @@ public class GameTests : Session
     }
 
     [Fact]
-    public void StoneEffectFadesToWhite()
+    public void StoneEffectPutsOnTheStoneAndFadesToWhite()
     {
         var stone = (StoneEffect)Soldier(1).GetComponentInChildren(typeof(StoneEffect));
         stone.renderer.material.color = new Color(0, 0, 0, 1);
         stone.StartTransition();
+        Assert.Equal("Stone", stone.renderer.material.mainTexture.name);
         Type("wait 1.5");
         Assert.Equal(0.5f, stone.renderer.material.color.g, 1);
         Type("wait 1.6");

@@ -14,6 +14,9 @@ public class LobbyTests : Session
         Assert.Contains("text RoomButton1: Alpha (2/5)", listed);
         Assert.DoesNotContain("NoRoomsText", listed);
         Assert.DoesNotContain("RoomButton2", listed);
+        string again = Type("look", "look HelpButton", "look RefreshRoomButton", "click", "screen");
+        Assert.Contains("text RefreshRoomButton: Searching...", again);
+        Assert.Contains("text HelpButton: Help", again);
     }
 
     [Fact]

@@ -28,6 +28,7 @@ namespace UnityEngine
             _properties = new Dictionary<string, object>(source._properties);
         }
 
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public void SetTexture(string property, Texture texture) { _properties[property] = texture; }
         public Texture GetTexture(string property) { return _properties.TryGetValue(property, out object v) ? (Texture)v : null; }
         public void SetTextureOffset(string property, Vector2 offset) { _properties[property + " offset"] = offset; }
