@@ -172,9 +172,9 @@ public class SoldierController : PlayerController
                         float distance = Vector3.Distance(playerGameObject.transform.position, transform.position);
 
                         // Angle between facing and target
-                        float dot = Vector3.Angle(toTarget, transform.forward);
+                        float angle = Vector3.Angle(toTarget, transform.forward);
 
-                        if (distance <= attackRange && dot <= attackAngle / 2)
+                        if (distance <= attackRange && angle <= attackAngle / 2)
                         {
                             // Hit!
                             GameController.Instance.networkView.RPC("HandleSwordHit", RPCMode.AllBuffered, new System.Object[] { slot });
