@@ -438,11 +438,11 @@ public class SoldierController : PlayerController
         CrossFade crossFade = (CrossFade)_soldierBody.Find("SoldierRigged:Head").GetComponent(typeof(CrossFade));
         // All three head and body meshes fade to the stone texture over the full UV range from
         // (0,0) to (1,1).
-        crossFade.CrossFadeTo(stoneTexture, Vector2.zero, new Vector2(1, 1));
+        crossFade.CrossFadeTo(stoneTexture, Vector2.zero, Vector2.one);
         CrossFade crossFade2 = (CrossFade)_soldierBody.Find("SoldierRigged:ShadowHead").GetComponent(typeof(CrossFade));
-        crossFade2.CrossFadeTo(stoneTexture, Vector2.zero, new Vector2(1, 1));
+        crossFade2.CrossFadeTo(stoneTexture, Vector2.zero, Vector2.one);
         CrossFade crossFade3 = (CrossFade)_soldierBody.Find("SoldierRigged:Body").GetComponent(typeof(CrossFade));
-        crossFade3.CrossFadeTo(stoneTexture, Vector2.zero, new Vector2(1, 1));
+        crossFade3.CrossFadeTo(stoneTexture, Vector2.zero, Vector2.one);
 
         soundController.volume = 0.25f;
         soundController.PlayOneShot(stoneEffectSound);

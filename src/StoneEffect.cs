@@ -11,7 +11,7 @@ public class StoneEffect : MonoBehaviour
     private float _rate = 1 / 3f;
     private float _time = 0.0f;
     private Color _startColor;
-    private Color _endColor = new Color(1, 1, 1, 1);
+    private Color _endColor = Color.white;
 
     // Update is called once per frame
     private void Update()
