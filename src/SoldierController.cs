@@ -412,7 +412,7 @@ public class SoldierController : PlayerController
             _currentState = STATE_DEAD;
             _animation.CrossFade(STATE_DEAD, 0.3f);
             GameController.Instance.networkView.RPC("HandleAnimation", RPCMode.OthersBuffered, new System.Object[] { slot, STATE_DEAD });
-            // Shows the ghost, presumably as the owner's spirit, after the body dies.
+            // Shows the ghost as the owner's spirit after the body dies.
             _ghost.SetActive(true);
         }
     }
